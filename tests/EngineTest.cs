@@ -59,6 +59,25 @@ public abstract class EngineTest : IDisposable
         Engine.Step();
     }
 
+    protected static void Interact(string target)
+    {
+        Host("aim " + target);
+        Host("press Interact");
+    }
+
+    /// <summary>Carries the empty tray to the table, then puts the foods in it.</summary>
+    protected static void Serve(params string[] foods)
+    {
+        Interact("Tray");
+        Interact("Table");
+        foreach (string food in foods)
+        {
+            Interact(food);
+            Interact("Tray");
+        }
+        Engine.Step(2);
+    }
+
     protected static T Find<T>(string name)
     {
         return Engine.Find(name).GetComponent<T>();

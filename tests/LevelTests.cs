@@ -9,25 +9,6 @@ public class LevelTests : EngineTest
         Load("Level2");
     }
 
-    private static void Interact(string target)
-    {
-        Host("aim " + target);
-        Host("press Interact");
-    }
-
-    /// <summary>Carries the empty tray to the table, then puts the foods in it.</summary>
-    protected static void Serve(params string[] foods)
-    {
-        Interact("Tray");
-        Interact("Table");
-        foreach (string food in foods)
-        {
-            Interact(food);
-            Interact("Tray");
-        }
-        Engine.Step(2);
-    }
-
     [Fact]
     public void LevelShowsIslandQueueAndFrontChildProfile()
     {
