@@ -111,7 +111,7 @@ public class AiTests : EngineTest
     public void AskQuestionAnswerShowsInTheSpeechText()
     {
         Play();
-        Host("send Child1 AskQuestion Apa kamu suka sekolah?");
+        Program.Command("send Child1 AskQuestion Apa kamu suka sekolah?");
         Assert.Equal("Sedang berpikir...", TextOf("Child1Speech"));
         Assert.True(Engine.Run(5f, () => TextOf("Child1Speech").Contains("Apa kamu suka sekolah"), paced: true));
     }

@@ -52,7 +52,7 @@ public class LevelTests : EngineTest
     public void BellWithoutAnAiServerEndsInTheErrorTextAndRetry()
     {
         Serve("nasi_putih1", "ayam_goreng1", "susu1");
-        Host("click BellButton");
+        Program.Command("click BellButton");
 
         Assert.True(Find<Camera>("StudentCamera").enabled);
         Assert.False(Find<Camera>("PlayerCamera").enabled);
