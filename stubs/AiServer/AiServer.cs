@@ -40,10 +40,18 @@ public sealed class AiServer : IDisposable
         {
             switch (args[i])
             {
-                case "--port": server.Port = int.Parse(args[++i]); break;
-                case "--refuse": server.RefusedKeys.Add(args[++i]); break;
-                case "--quota": server.Quota = int.Parse(args[++i]); break;
-                case "--think": server.Think = true; break;
+                case "--port":
+                    server.Port = int.Parse(args[++i]);
+                    break;
+                case "--refuse":
+                    server.RefusedKeys.Add(args[++i]);
+                    break;
+                case "--quota":
+                    server.Quota = int.Parse(args[++i]);
+                    break;
+                case "--think":
+                    server.Think = true;
+                    break;
                 default:
                     Console.Error.WriteLine("usage: --port N [--refuse KEY]... [--quota N] [--think]");
                     return 2;

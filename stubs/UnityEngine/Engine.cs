@@ -508,8 +508,8 @@ namespace UnityEngine
         internal const float step = 1f / 60f;
 
         public static float timeScale { get; set; } = 1f;
-        public static float deltaTime { get { return step * timeScale; } }
-        public static float unscaledDeltaTime { get { return step; } }
+        public static float deltaTime => step * timeScale;
+        public static float unscaledDeltaTime => step;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }

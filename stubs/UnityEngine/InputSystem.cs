@@ -25,8 +25,8 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public bool enabled { get; private set; }
 
-        public void Enable() { enabled = true; }
-        public void Disable() { enabled = false; }
+        public void Enable() => enabled = true;
+        public void Disable() => enabled = false;
 
         public TValue ReadValue<TValue>() where TValue : struct
         {

@@ -21,9 +21,9 @@ namespace UnityEngine
             Console.WriteLine(line);
         }
 
-        public static void Log(object message) { Write("", message); }
-        public static void LogWarning(object message) { Write("[Warning] ", message); }
-        public static void LogError(object message) { Write("[Error] ", message); }
+        public static void Log(object message) => Write("", message);
+        public static void LogWarning(object message) => Write("[Warning] ", message);
+        public static void LogError(object message) => Write("[Error] ", message);
     }
 
     /// <summary>
@@ -78,9 +78,23 @@ namespace UnityEngine
             return Data.strings.TryGetValue(key, out string v) ? v : defaultValue;
         }
 
-        public static void SetInt(string key, int value) { DeleteKey(key); Data.ints[key] = value; }
-        public static void SetFloat(string key, float value) { DeleteKey(key); Data.floats[key] = value; }
-        public static void SetString(string key, string value) { DeleteKey(key); Data.strings[key] = value; }
+        public static void SetInt(string key, int value)
+        {
+            DeleteKey(key);
+            Data.ints[key] = value;
+        }
+
+        public static void SetFloat(string key, float value)
+        {
+            DeleteKey(key);
+            Data.floats[key] = value;
+        }
+
+        public static void SetString(string key, string value)
+        {
+            DeleteKey(key);
+            Data.strings[key] = value;
+        }
 
         public static void DeleteKey(string key)
         {
