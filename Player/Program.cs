@@ -110,7 +110,14 @@ public static class Program
                 Engine.Press(words[1]);
                 break;
             case "send":
-                target?.SendMessage(words[2], words.Length > 3 ? words[3] : null);
+                if (target != null)
+                {
+                    target.SendMessage(words[2], words.Length > 3 ? words[3] : null);
+                }
+                else
+                {
+                    Console.WriteLine("(tidak ada objek bernama " + words[1] + ")");
+                }
                 break;
             case "wait":
                 return Time.unscaledTime + Number(words[1]);
