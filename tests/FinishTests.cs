@@ -39,15 +39,16 @@ public class FinishTests : EngineTest
     }
 
     [Fact]
-    public void FailingAverageOffersRetryAndKeepsTheLock()
+    public void FailingAverageOffersRetryAndKeepsTheLockAndTheHigherBest()
     {
+        LevelManager.SaveLevelRating(1, 2f);
         Finish(1, 2);
 
         Assert.Contains("GAGAL (Target Min. 3.0 Bintang)", TextOf("LevelStatus"));
         Assert.Contains("POOR", TextOf("GradeLabel"));
         Assert.False(Active("Next"));
         Assert.Equal(1, LevelManager.GetUnlockedLevel());
-        Assert.Equal(1.5f, LevelManager.GetLevelRating(1));
+        Assert.Equal(2f, LevelManager.GetLevelRating(1));
 
         Host("click Retry");
         Assert.Equal("Level1", Engine.ActiveScene);

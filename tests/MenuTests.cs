@@ -23,6 +23,18 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
+    public void UnknownSceneIsLoggedAndTheLoadingPanelHidesAgain()
+    {
+        Find<MainMenu>("MainMenu").levelSelectSceneName = "PetaLama";
+        Host("click Play");
+        Engine.Step();
+
+        Assert.True(Logged("Scene 'PetaLama' tidak ditemukan"));
+        Assert.False(Active("LoadingPanel"));
+        Assert.Equal("Welcome", Engine.ActiveScene);
+    }
+
+    [Fact]
     public void TutorialCloseBackAndHomeButtons()
     {
         Host("click Tutorial");
