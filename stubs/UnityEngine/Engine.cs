@@ -512,7 +512,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime => step;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
 
         internal static void Advance()
         {

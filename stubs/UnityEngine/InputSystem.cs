@@ -14,7 +14,6 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name)
         {
-            this.name = name;
             if (!all.ContainsKey(name))
             {
                 all[name] = new List<InputAction>();
@@ -22,8 +21,7 @@ namespace UnityEngine.InputSystem
             all[name].Add(this);
         }
 
-        public string name { get; }
-        public bool enabled { get; private set; }
+        private bool enabled;
 
         public void Enable() => enabled = true;
         public void Disable() => enabled = false;

@@ -14,7 +14,7 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero
+        internal static Vector2 zero
         {
             get { return new Vector2(0f, 0f); }
         }
@@ -42,7 +42,7 @@ namespace UnityEngine
             get { return x * x + y * y + z * z; }
         }
 
-        public Vector3 normalized
+        internal Vector3 normalized
         {
             get
             {
@@ -51,7 +51,7 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 Cross(Vector3 a, Vector3 b)
+        internal static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
@@ -64,7 +64,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
 
         public override string ToString()
         {
@@ -87,7 +86,7 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
+        internal static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
         private static Quaternion AngleAxis(float degrees, float ax, float ay, float az)
         {
@@ -102,7 +101,7 @@ namespace UnityEngine
             return AngleAxis(y, 0f, 1f, 0f) * AngleAxis(x, 1f, 0f, 0f) * AngleAxis(z, 0f, 0f, 1f);
         }
 
-        public static Quaternion Inverse(Quaternion q)
+        internal static Quaternion Inverse(Quaternion q)
         {
             return new Quaternion(-q.x, -q.y, -q.z, q.w);
         }

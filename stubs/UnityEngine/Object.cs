@@ -105,11 +105,6 @@ namespace UnityEngine
 
         public Transform transform { get; internal set; }
 
-        public bool activeSelf
-        {
-            get { return activeFlag; }
-        }
-
         public bool activeInHierarchy
         {
             get { return activeFlag && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -405,12 +400,7 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
+        internal static ScriptableObject CreateInstance(Type type)
         {
             return (ScriptableObject)Activator.CreateInstance(type);
         }

@@ -59,7 +59,7 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 point;
-        public float distance;
+        internal float distance;
 
         public Transform transform
         {
