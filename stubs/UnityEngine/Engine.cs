@@ -182,7 +182,7 @@ namespace UnityEngine
             Input.NextFrame();
             InputAction.NextFrame();
 
-            foreach (Behaviour b in LiveBehaviours())
+            foreach (Behaviour b in Components<Behaviour>())
             {
                 if (!b.started && b.isActiveAndEnabled)
                 {
@@ -191,7 +191,7 @@ namespace UnityEngine
                 }
             }
             Physics.Simulate();
-            foreach (Behaviour b in LiveBehaviours())
+            foreach (Behaviour b in Components<Behaviour>())
             {
                 if (b.started && b.isActiveAndEnabled)
                 {
@@ -236,16 +236,17 @@ namespace UnityEngine
             }
         }
 
-        private static List<Behaviour> LiveBehaviours()
+        /// <summary>Every component of type T on the live objects, in creation order.</summary>
+        internal static List<T> Components<T>() where T : Component
         {
-            List<Behaviour> list = new List<Behaviour>();
+            List<T> list = new List<T>();
             foreach (GameObject go in Objects)
             {
                 foreach (Component c in go.components)
                 {
-                    if (c is Behaviour b)
+                    if (c is T found)
                     {
-                        list.Add(b);
+                        list.Add(found);
                     }
                 }
             }

@@ -121,18 +121,7 @@ namespace UnityEngine
 
         private static List<Collider> AllColliders()
         {
-            List<Collider> list = new List<Collider>();
-            foreach (GameObject go in Engine.Objects)
-            {
-                foreach (Component c in go.components)
-                {
-                    if (c is Collider col && col.Usable)
-                    {
-                        list.Add(col);
-                    }
-                }
-            }
-            return list;
+            return Engine.Components<Collider>().FindAll(c => c.Usable);
         }
 
         private static bool Overlap(Collider a, Collider b)

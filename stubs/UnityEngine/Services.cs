@@ -242,18 +242,7 @@ namespace UnityEngine
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
         {
-            get
-            {
-                foreach (GameObject go in Engine.Objects)
-                {
-                    Camera cam = go.GetComponent<Camera>();
-                    if (cam != null && go.CompareTag("MainCamera") && cam.isActiveAndEnabled)
-                    {
-                        return cam;
-                    }
-                }
-                return null;
-            }
+            get { return Engine.Components<Camera>().Find(cam => cam.CompareTag("MainCamera") && cam.isActiveAndEnabled); }
         }
     }
 
