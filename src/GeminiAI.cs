@@ -47,8 +47,7 @@ public class GeminiAI : MonoBehaviour
     }
 
     /// <summary>
-    /// isSuccess is false only when every key was tried and failed; an empty parse still reaches
-    /// the callback with true once no other key is left.
+    /// isSuccess is false when every key was tried and failed, an unreadable reply included.
     /// </summary>
     public delegate void OnResponse(string response, bool isSuccess);
 
@@ -242,7 +241,7 @@ public class GeminiAI : MonoBehaviour
     /// </summary>
     private static HashSet<string> rateLimitedKeys = new HashSet<string>();
 
-    // Ringkasan Blacklist: Menandai API Key yang kuotanya habis & mengunci key tersebut sementara
+    // Ringkasan Blacklist: Menandai API Key yang kuotanya habis atau gagal & mengunci key tersebut sementara
     public void MarkKeyAsLimited(string key)
     {
         if (!string.IsNullOrEmpty(key) && !rateLimitedKeys.Contains(key))
@@ -355,7 +354,8 @@ public class GeminiAI : MonoBehaviour
             }
         }
 
-        // Jika semua kunci di blacklist, bersihkan blacklist dan ulang dari awal
+        // Jika semua kunci di blacklist, bersihkan blacklist agar pesan berikutnya mulai dari awal;
+        // pesan ini sendiri dilaporkan gagal supaya rotasi tidak berputar tanpa akhir
         if (rateLimitedKeys.Count > 0)
         {
             Debug.LogWarning("<color=yellow>[AI System] Mereset blacklist API Key untuk mencoba ulang pool...</color>");
@@ -366,7 +366,7 @@ public class GeminiAI : MonoBehaviour
                 {
                     activeApiKey = pool[i];
                     DetectProvider();
-                    return true;
+                    break;
                 }
             }
         }
@@ -405,25 +405,25 @@ public class GeminiAI : MonoBehaviour
                     string cleanText = ExtractTextFromGeminiJSON(responseText);
 
                     // Deteksi pesan error logis dari API (walaupun status Success 200 OK)
-                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON"))
+                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON") || cleanText == "Teks tidak ditemukan." || cleanText == "Kesalahan parsing data Gemini.")
                     {
                         // Retry re-enters SendMessageToGemini, which runs the request for
                         // whichever provider the newly chosen key belongs to.
-                        if (TrySwitchToNextBackupKey(false))
+                        if (TrySwitchToNextBackupKey(true))
                         {
                             SendMessageToGemini(prompt, callback);
                             yield break;
                         }
+                        callback?.Invoke("Gagal membaca respon AI.", false);
+                        yield break;
                     }
 
-                    // Reached with an empty or error text when no other key is available; the
-                    // callback still gets isSuccess true.
                     callback?.Invoke(cleanText, true);
                 }
                 catch (System.Exception e)
                 {
                     Debug.LogError($"[Gemini Exception] {e.Message}");
-                    if (TrySwitchToNextBackupKey(false))
+                    if (TrySwitchToNextBackupKey(true))
                     {
                         SendMessageToGemini(prompt, callback);
                     }
@@ -438,10 +438,9 @@ public class GeminiAI : MonoBehaviour
                 string body = request.downloadHandler != null ? request.downloadHandler.text : "";
                 Debug.LogError($"[Gemini Error] {request.error} | Detail: {body}");
 
-                // A 429, or a body mentioning RESOURCE_EXHAUSTED or quota, counts as a real limit
-                // and blacklists the key; other errors, timeouts included, only rotate.
-                bool isRealLimitErr = request.responseCode == 429 || body.Contains("RESOURCE_EXHAUSTED") || body.Contains("quota");
-                if (TrySwitchToNextBackupKey(isRealLimitErr))
+                // Key yang gagal selalu di-blacklist, baik limit (429, RESOURCE_EXHAUSTED, quota)
+                // maupun error lain seperti timeout atau offline, agar tiap key dicoba sekali saja.
+                if (TrySwitchToNextBackupKey(true))
                 {
                     SendMessageToGemini(prompt, callback);
                 }
@@ -494,13 +493,15 @@ public class GeminiAI : MonoBehaviour
                     string cleanText = ExtractTextFromGroqJSON(responseText);
 
                     // Deteksi error parsing JSON
-                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON"))
+                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON") || cleanText == "Teks tidak ditemukan dari Groq." || cleanText == "Kesalahan parsing data Groq.")
                     {
-                        if (TrySwitchToNextBackupKey(false))
+                        if (TrySwitchToNextBackupKey(true))
                         {
                             SendMessageToGemini(prompt, callback);
                             yield break;
                         }
+                        callback?.Invoke("Gagal membaca respon AI.", false);
+                        yield break;
                     }
 
                     callback?.Invoke(cleanText, true);
@@ -508,7 +509,7 @@ public class GeminiAI : MonoBehaviour
                 catch (System.Exception e)
                 {
                     Debug.LogError($"[Groq Exception] {e.Message}");
-                    if (TrySwitchToNextBackupKey(false))
+                    if (TrySwitchToNextBackupKey(true))
                     {
                         SendMessageToGemini(prompt, callback);
                     }
@@ -523,8 +524,7 @@ public class GeminiAI : MonoBehaviour
                 string body = request.downloadHandler != null ? request.downloadHandler.text : "";
                 Debug.LogError($"[Groq Error] {request.error} | Detail: {body}");
 
-                bool isRealLimitErr = request.responseCode == 429 || body.Contains("rate_limit") || body.Contains("TPD") || body.Contains("quota");
-                if (TrySwitchToNextBackupKey(isRealLimitErr))
+                if (TrySwitchToNextBackupKey(true))
                 {
                     SendMessageToGemini(prompt, callback);
                 }
@@ -576,11 +576,14 @@ public class GeminiAI : MonoBehaviour
             int index = json.IndexOf(searchKey);
             if (index == -1) return "Teks tidak ditemukan.";
             index += searchKey.Length;
-            // The text ends at the first '}' after it, so a reply containing '}' is cut short; a
-            // missing '}' gives a negative length, which the catch turns into the parser error
-            // text.
-            int endIndex = json.IndexOf("}", index);
-            string raw = json.Substring(index, endIndex - index);
+            // Teks berakhir di tanda kutip penutup yang tidak di-escape (ikut diambil, lalu dibuang
+            // oleh EndsWith di bawah); tanpa kutip penutup, catch mengembalikan teks error parser.
+            int endIndex = index;
+            while (endIndex < json.Length && (json[endIndex] != '"' || json[endIndex - 1] == '\\'))
+            {
+                endIndex++;
+            }
+            string raw = json.Substring(index, endIndex + 1 - index);
             raw = raw.Trim();
             if (raw.EndsWith("\"")) raw = raw.Substring(0, raw.Length - 1);
             string decoded = raw.Replace("\\n", "\n").Replace("\\\"", "\"").Replace("\\\\", "\\");

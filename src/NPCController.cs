@@ -52,6 +52,8 @@ public class NPCController : MonoBehaviour
 
     private bool isThinking = false;
     private bool isWalkingAway = false;
+    // Nomor permintaan rating terakhir; balasan dari permintaan yang sudah diganti Retry diabaikan
+    private int ratingRequestCount = 0;
 
     void Awake()
     {
@@ -181,8 +183,10 @@ public class NPCController : MonoBehaviour
         StopCoroutine("FailsafeThinkingTimeout");
         StartCoroutine("FailsafeThinkingTimeout", 10f);
 
+        int ratingRequest = ++ratingRequestCount;
         geminiSystem.SendMessageToGemini(finalPrompt, (response, isSuccess) =>
         {
+            if (ratingRequest != ratingRequestCount) return;
             // Cancels the failsafe so a late timeout cannot overwrite a good result with the error
             // text.
             StopCoroutine("FailsafeThinkingTimeout");
@@ -202,8 +206,9 @@ public class NPCController : MonoBehaviour
                     rating = parsedRating,
                     comment = response
                 };
-                // Logged on every successful reply. A retry after a failure adds no extra entry,
-                // because failures are never logged.
+                // Logged on every successful reply of the latest request. A retry after a failure
+                // adds no extra entry, because failures and replies to replaced requests are never
+                // logged.
                 GameResults.ratingHistory.Add(rec);
 
                 // Update monitor display via queue manager
@@ -233,8 +238,8 @@ public class NPCController : MonoBehaviour
     private IEnumerator FailsafeThinkingTimeout(float seconds)
     {
         yield return new WaitForSeconds(seconds);
-        // Acts only if no reply has cleared isThinking. If the reply arrives later, its callback
-        // still runs and overwrites this error display.
+        // Acts only if no reply has cleared isThinking. If the reply arrives later and no Retry
+        // has been sent, its callback still runs and overwrites this error display.
         if (isThinking)
         {
             Debug.LogWarning("<color=orange>[NPCController] Failsafe timeout 6 detik dipicu! Membatalkan status berpikir dan mengaktifkan tombol Coba Lagi...</color>");
@@ -255,6 +260,16 @@ public class NPCController : MonoBehaviour
     public void AskQuestion(string playerQuestion)
     {
         if (isThinking) return;
+        // Cari ulang GeminiAI seperti AnalyzeFoodOnTable, sebelum status berpikir dikunci
+        if (geminiSystem == null || geminiSystem.Equals(null))
+        {
+            geminiSystem = GeminiAI.Instance;
+        }
+        if (geminiSystem == null)
+        {
+            Debug.LogError("[NPCController] GeminiAI System tidak ditemukan di scene!");
+            return;
+        }
         isThinking = true;
         if (npcSpeechText3D != null) npcSpeechText3D.text = "Sedang berpikir...";
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -79,6 +80,67 @@ public class AiTests : EngineTest
     }
 
     [Fact]
+    public void WhenEveryKeyFailsEachIsAskedOnceAndRetryIsShown()
+    {
+        server.Quota = 0;
+        config.backupApiKeys = new List<string> { "AIzaCadangan" };
+        Play();
+        RingAndWait("nasi_putih1", "susu1");
+
+        Assert.True(Active("Retry"));
+        Assert.Equal(new[] { "gemini AIzaUtama", "gemini AIzaCadangan" }, server.Requests);
+
+        // Error selain limit (key ditolak) juga berhenti setelah satu putaran pool
+        server.Quota = -1;
+        server.RefusedKeys.UnionWith(new[] { "AIzaUtama", "AIzaCadangan" });
+        server.Requests.Clear();
+        Host("click Retry");
+        Assert.True(Engine.Run(5f, () => Active("Retry"), paced: true));
+        Assert.Equal(2, server.Requests.Count);
+        Assert.Empty(GameResults.ratingHistory);
+    }
+
+    [Fact]
+    public void ReplyWithoutTextFromGeminiAndGroqEndsInRetryNotARating()
+    {
+        server.Block = true;
+        config.backupApiKeys = new List<string> { "gsk_kunci" };
+        Play();
+        RingAndWait("nasi_putih1", "ayam_goreng1", "susu1");
+
+        Assert.True(Active("Retry"));
+        Assert.Empty(GameResults.ratingHistory);
+        Assert.Equal(new[] { "gemini AIzaUtama", "groq gsk_kunci" }, server.Requests);
+    }
+
+    [Fact]
+    public void ReplyWithoutTextToTheOnlyGeminiKeyEndsInRetry()
+    {
+        server.Block = true;
+        Play();
+        RingAndWait("nasi_putih1", "ayam_goreng1", "susu1");
+
+        Assert.True(Active("Retry"));
+        Assert.Empty(GameResults.ratingHistory);
+    }
+
+    [Fact]
+    public void LateReplyToTheRequestRetryReplacedIsNotCounted()
+    {
+        server.Delay = 1.5;
+        Play();
+        Serve("nasi_putih1", "ayam_goreng1", "susu1");
+        Host("click BellButton");
+        Assert.True(Engine.Run(11f, () => Active("Retry")));
+
+        Host("click Retry");
+        Assert.True(Engine.Run(5f, () => Active("Continue"), paced: true));
+        Engine.Run(1f, paced: true);
+        Assert.Single(GameResults.ratingHistory);
+        Assert.Equal(2, server.Requests.Count);
+    }
+
+    [Fact]
     public void RefusedOnlyKeyEndsInRetryAndRetryAsksAgain()
     {
         server.RefusedKeys.Add("AIzaUtama");
@@ -114,5 +176,24 @@ public class AiTests : EngineTest
         Program.Command("send Child1 AskQuestion Apa kamu suka sekolah?");
         Assert.Equal("Sedang berpikir...", TextOf("Child1Speech"));
         Assert.True(Engine.Run(5f, () => TextOf("Child1Speech").Contains("Apa kamu suka sekolah"), paced: true));
+    }
+
+    [Fact]
+    public void AskQuestionWithNoAiAtStartLeavesTheChildFreeToAskLater()
+    {
+        server.Start();
+        GeminiAI.Instance = null;
+        TextMeshPro speech = null;
+        BuildScene(() =>
+        {
+            NPCController npc = new GameObject("Anak").AddComponent<NPCController>();
+            speech = npc.npcSpeechText3D = new GameObject("Ucapan").AddComponent<TextMeshPro>();
+        });
+        Host("send Anak AskQuestion Halo?");
+        Assert.True(Logged("[NPCController] GeminiAI System tidak ditemukan"));
+
+        new GameObject("GeminiAI").AddComponent<GeminiAI>();
+        Host("send Anak AskQuestion Kamu suka bola?");
+        Assert.True(Engine.Run(5f, () => speech.text.Contains("bola"), paced: true));
     }
 }

@@ -30,6 +30,12 @@ public sealed class AiServer : IDisposable
     /// <summary>Puts a &lt;think&gt;...&lt;/think&gt; block before each reply.</summary>
     public bool Think { get; set; }
 
+    /// <summary>Answers with no text: Gemini a prompt blocked for safety, Groq a message without content.</summary>
+    public bool Block { get; set; }
+
+    /// <summary>Seconds each answer is held back.</summary>
+    public double Delay { get; set; }
+
     /// <summary>One line per request: route and key.</summary>
     public List<string> Requests { get; } = new List<string>();
 
@@ -131,6 +137,12 @@ public sealed class AiServer : IDisposable
                     ? Error(429, "You exceeded your current quota.", "RESOURCE_EXHAUSTED")
                     : "{\"error\":{\"message\":\"Rate limit reached for requests\",\"type\":\"requests\",\"code\":\"rate_limit_exceeded\"}}";
             }
+            else if (Block)
+            {
+                reply = gemini
+                    ? new JObject { ["promptFeedback"] = new JObject { ["blockReason"] = "SAFETY" } }.ToString(Formatting.Indented)
+                    : GroqReply((string)JObject.Parse(body)["model"], null);
+            }
             else
             {
                 JObject json = JObject.Parse(body);
@@ -139,6 +151,7 @@ public sealed class AiServer : IDisposable
                 reply = gemini ? GeminiReply(text) : GroqReply((string)json["model"], text);
             }
         }
+        Thread.Sleep(TimeSpan.FromSeconds(Delay));
         byte[] bytes = Encoding.UTF8.GetBytes(reply);
         context.Response.StatusCode = status;
         context.Response.ContentType = "application/json; charset=utf-8";
