@@ -146,7 +146,7 @@ public static class Program
             Vector3 now = cam.transform.eulerAngles;
             float dYaw = ((yaw - now.y) % 360f + 540f) % 360f - 180f;
             float dPitch = ((pitch - now.x) % 360f + 540f) % 360f - 180f;
-            float perUnit = look.mouseSensitivity * look.sensitivityMultiplier * Time.deltaTime;
+            float perUnit = look.mouseSensitivity * look.sensitivityMultiplier / 60f;
             Engine.Look(dYaw / perUnit, -dPitch / perUnit);
             Engine.Step();
         }

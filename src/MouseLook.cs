@@ -44,10 +44,12 @@ public class MouseLook : MonoBehaviour
 
         // Input mouse dari Action Unity (delta value per frame)
         Vector2 look = lookAction.action.ReadValue<Vector2>();
-        // The delta is scaled by both factors and frame time; e.g. a 10 pixel move at 100 × 0.05
-        // over a 0.016 s frame turns 0.8 degrees.
-        float mouseX = look.x * mouseSensitivity * sensitivityMultiplier * Time.deltaTime;
-        float mouseY = look.y * mouseSensitivity * sensitivityMultiplier * Time.deltaTime;
+        // The delta is already the movement of one frame, so it is scaled by both factors and by
+        // a fixed 1/60 (the frame time the factors were tuned for), not by Time.deltaTime, which
+        // would make the turn depend on the frame rate; e.g. a 10 pixel move at 100 × 0.05 turns
+        // 0.83 degrees at any frame rate.
+        float mouseX = look.x * mouseSensitivity * sensitivityMultiplier / 60f;
+        float mouseY = look.y * mouseSensitivity * sensitivityMultiplier / 60f;
 
         // Naik-turun kamera (clamp agar tidak bisa lihat ke belakang terbalik)
         xRotation -= mouseY;

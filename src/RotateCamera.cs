@@ -13,11 +13,12 @@ public class RotateCamera : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        float sideways = Input.GetAxis("Mouse X") * MouseRotateSpeed * Time.deltaTime;
-        float up = Input.GetAxis("Mouse Y") * MouseRotateSpeed * Time.deltaTime;
+        float sideways = Input.GetAxis("Mouse X") * MouseRotateSpeed / 60f;
+        float up = Input.GetAxis("Mouse Y") * MouseRotateSpeed / 60f;
 
         // Pitch is negated so moving the mouse up tilts the view up; the rotation is frame-rate
-        // independent because both deltas are scaled by Time.deltaTime.
+        // independent because the mouse axes are already per-frame movement, scaled by a fixed
+        // 1/60 (the frame time the speed was tuned for) rather than by Time.deltaTime.
         transform.Rotate(-up, sideways, 0);
 
         Vector3 WorldRotation = Camera.main.transform.eulerAngles;

@@ -17,6 +17,11 @@ public class CameraTests : EngineTest
 
         Host("look 0 100000");
         Assert.Equal(270f, view.localEulerAngles.x, 2);
+
+        // Frame dua kali lebih panjang: gerakan mouse yang sama tetap memutar sama jauh
+        Time.timeScale = 2f;
+        Host("look 60 0");
+        Assert.Equal(20f, body.eulerAngles.y, 2);
     }
 
     [Fact]
