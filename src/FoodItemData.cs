@@ -55,9 +55,9 @@ public class FoodItemData : MonoBehaviour
         Rigidbody rb = GetComponent<Rigidbody>();
         if (rb != null)
         {
-            // centerOfMass is in the Rigidbody's local space; a negative Y lowers it and makes the
-            // item harder to tip over.
-            rb.centerOfMass = centerOfMassOffset;
+            // centerOfMass is in the Rigidbody's local space; the offset shifts the computed
+            // centre, so a negative Y lowers it and makes the item harder to tip over.
+            rb.centerOfMass += centerOfMassOffset;
         }
     }
 

@@ -58,6 +58,15 @@ public class LoadingMover : MonoBehaviour
         }
     }
 
+    void OnDisable()
+    {
+        // Kembalikan Y ke posisi diam agar OnEnable berikutnya tidak membaca Y yang sedang membal
+        if (rectTransform != null)
+        {
+            rectTransform.anchoredPosition = new Vector2(rectTransform.anchoredPosition.x, initialY);
+        }
+    }
+
     void Update()
     {
         if (rectTransform == null) return;
