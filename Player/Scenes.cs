@@ -167,7 +167,8 @@ public static class Scenes
         GameObject tray = Obj("Tray", null, 1.5f, 0.85f, 1f);
         tray.tag = "Pickup";
         Box(tray, 0.5f, 0.1f, 0.4f);
-        Box(tray, 0.5f, 0.3f, 0.4f, true, 0.1f);
+        // Sensor sedikit lebih dalam dari nampan, agar makanan yang ditumpuk ke arah pemain tetap masuk
+        Box(tray, 0.5f, 0.3f, 0.6f, true, 0.1f);
         tray.AddComponent<Rigidbody>();
         tray.AddComponent<Container>();
         Obj("Shelf", null, -1.6f, 0f, 1.3f);
