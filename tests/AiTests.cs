@@ -127,7 +127,7 @@ public class AiTests : EngineTest
     [Fact]
     public void LateReplyToTheRequestRetryReplacedIsNotCounted()
     {
-        server.Delay = 1.5;
+        server.Delay = 2;
         Play();
         Serve("nasi_putih1", "ayam_goreng1", "susu1");
         Host("click BellButton");
