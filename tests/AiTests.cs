@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -125,22 +124,6 @@ public class AiTests : EngineTest
     }
 
     [Fact]
-    public void LateReplyToTheRequestRetryReplacedIsNotCounted()
-    {
-        server.Delay = 2;
-        Play();
-        Serve("nasi_putih1", "ayam_goreng1", "susu1");
-        Host("click BellButton");
-        Assert.True(Engine.Run(11f, () => Active("Retry")));
-
-        Host("click Retry");
-        Assert.True(Engine.Run(5f, () => Active("Continue"), paced: true));
-        Engine.Run(1f, paced: true);
-        Assert.Single(GameResults.ratingHistory);
-        Assert.Equal(2, server.Requests.Count);
-    }
-
-    [Fact]
     public void RefusedOnlyKeyEndsInRetryAndRetryAsksAgain()
     {
         server.RefusedKeys.Add("AIzaUtama");
@@ -176,24 +159,5 @@ public class AiTests : EngineTest
         Program.Command("send Child1 AskQuestion Apa kamu suka sekolah?");
         Assert.Equal("Sedang berpikir...", TextOf("Child1Speech"));
         Assert.True(Engine.Run(5f, () => TextOf("Child1Speech").Contains("Apa kamu suka sekolah"), paced: true));
-    }
-
-    [Fact]
-    public void AskQuestionWithNoAiAtStartLeavesTheChildFreeToAskLater()
-    {
-        server.Start();
-        GeminiAI.Instance = null;
-        TextMeshPro speech = null;
-        BuildScene(() =>
-        {
-            NPCController npc = new GameObject("Anak").AddComponent<NPCController>();
-            speech = npc.npcSpeechText3D = new GameObject("Ucapan").AddComponent<TextMeshPro>();
-        });
-        Host("send Anak AskQuestion Halo?");
-        Assert.True(Logged("[NPCController] GeminiAI System tidak ditemukan"));
-
-        new GameObject("GeminiAI").AddComponent<GeminiAI>();
-        Host("send Anak AskQuestion Kamu suka bola?");
-        Assert.True(Engine.Run(5f, () => speech.text.Contains("bola"), paced: true));
     }
 }

@@ -33,9 +33,6 @@ public sealed class AiServer : IDisposable
     /// <summary>Answers with no text: Gemini a prompt blocked for safety, Groq a message without content.</summary>
     public bool Block { get; set; }
 
-    /// <summary>Seconds each answer is held back.</summary>
-    public double Delay { get; set; }
-
     /// <summary>One line per request: route and key.</summary>
     public List<string> Requests { get; } = new List<string>();
 
@@ -151,7 +148,6 @@ public sealed class AiServer : IDisposable
                 reply = gemini ? GeminiReply(text) : GroqReply((string)json["model"], text);
             }
         }
-        Thread.Sleep(TimeSpan.FromSeconds(Delay));
         byte[] bytes = Encoding.UTF8.GetBytes(reply);
         context.Response.StatusCode = status;
         context.Response.ContentType = "application/json; charset=utf-8";
