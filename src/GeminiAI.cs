@@ -322,12 +322,10 @@ public class GeminiAI : MonoBehaviour
     }
 
     // Helper: Pilih API Key cadangan global dari kolam Round-Robin
-    private bool TrySwitchToNextBackupKey(bool isActualRateLimit = false)
+    private bool TrySwitchToNextBackupKey()
     {
-        if (isActualRateLimit)
-        {
-            MarkKeyAsLimited(activeApiKey);
-        }
+        // Key yang gagal (limit maupun error lain) di-blacklist, agar tiap key dicoba sekali saja
+        MarkKeyAsLimited(activeApiKey);
 
         List<string> pool = GetCombinedApiKeyPool();
         // With one key or none there is nothing to switch to, and the caller reports failure.
@@ -405,11 +403,11 @@ public class GeminiAI : MonoBehaviour
                     string cleanText = ExtractTextFromGeminiJSON(responseText);
 
                     // Deteksi pesan error logis dari API (walaupun status Success 200 OK)
-                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON") || cleanText == "Teks tidak ditemukan." || cleanText == "Kesalahan parsing data Gemini.")
+                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON"))
                     {
                         // Retry re-enters SendMessageToGemini, which runs the request for
                         // whichever provider the newly chosen key belongs to.
-                        if (TrySwitchToNextBackupKey(true))
+                        if (TrySwitchToNextBackupKey())
                         {
                             SendMessageToGemini(prompt, callback);
                             yield break;
@@ -423,7 +421,7 @@ public class GeminiAI : MonoBehaviour
                 catch (System.Exception e)
                 {
                     Debug.LogError($"[Gemini Exception] {e.Message}");
-                    if (TrySwitchToNextBackupKey(true))
+                    if (TrySwitchToNextBackupKey())
                     {
                         SendMessageToGemini(prompt, callback);
                     }
@@ -438,9 +436,9 @@ public class GeminiAI : MonoBehaviour
                 string body = request.downloadHandler != null ? request.downloadHandler.text : "";
                 Debug.LogError($"[Gemini Error] {request.error} | Detail: {body}");
 
-                // Key yang gagal selalu di-blacklist, baik limit (429, RESOURCE_EXHAUSTED, quota)
-                // maupun error lain seperti timeout atau offline, agar tiap key dicoba sekali saja.
-                if (TrySwitchToNextBackupKey(true))
+                // Limit (429, RESOURCE_EXHAUSTED, quota) maupun error lain seperti timeout atau
+                // offline: key ini di-blacklist dan key berikutnya dicoba.
+                if (TrySwitchToNextBackupKey())
                 {
                     SendMessageToGemini(prompt, callback);
                 }
@@ -493,9 +491,9 @@ public class GeminiAI : MonoBehaviour
                     string cleanText = ExtractTextFromGroqJSON(responseText);
 
                     // Deteksi error parsing JSON
-                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON") || cleanText == "Teks tidak ditemukan dari Groq." || cleanText == "Kesalahan parsing data Groq.")
+                    if (string.IsNullOrEmpty(cleanText) || cleanText.Contains("Error JSON"))
                     {
-                        if (TrySwitchToNextBackupKey(true))
+                        if (TrySwitchToNextBackupKey())
                         {
                             SendMessageToGemini(prompt, callback);
                             yield break;
@@ -509,7 +507,7 @@ public class GeminiAI : MonoBehaviour
                 catch (System.Exception e)
                 {
                     Debug.LogError($"[Groq Exception] {e.Message}");
-                    if (TrySwitchToNextBackupKey(true))
+                    if (TrySwitchToNextBackupKey())
                     {
                         SendMessageToGemini(prompt, callback);
                     }
@@ -524,7 +522,7 @@ public class GeminiAI : MonoBehaviour
                 string body = request.downloadHandler != null ? request.downloadHandler.text : "";
                 Debug.LogError($"[Groq Error] {request.error} | Detail: {body}");
 
-                if (TrySwitchToNextBackupKey(true))
+                if (TrySwitchToNextBackupKey())
                 {
                     SendMessageToGemini(prompt, callback);
                 }
@@ -574,7 +572,7 @@ public class GeminiAI : MonoBehaviour
             // returns the not-found text.
             string searchKey = "\"text\": \"";
             int index = json.IndexOf(searchKey);
-            if (index == -1) return "Teks tidak ditemukan.";
+            if (index == -1) return "Error JSON: Teks tidak ditemukan.";
             index += searchKey.Length;
             // Teks berakhir di tanda kutip penutup yang tidak di-escape (ikut diambil, lalu dibuang
             // oleh EndsWith di bawah); tanpa kutip penutup, catch mengembalikan teks error parser.
@@ -592,7 +590,7 @@ public class GeminiAI : MonoBehaviour
         catch (System.Exception e)
         {
             Debug.LogError($"[Gemini Parser Error] {e.Message}");
-            return "Kesalahan parsing data Gemini.";
+            return "Error JSON: Kesalahan parsing data Gemini.";
         }
     }
 
@@ -609,7 +607,7 @@ public class GeminiAI : MonoBehaviour
                 searchKey = "\"content\": \"";
                 index = json.IndexOf(searchKey);
             }
-            if (index == -1) return "Teks tidak ditemukan dari Groq.";
+            if (index == -1) return "Error JSON: Teks tidak ditemukan dari Groq.";
 
             index += searchKey.Length;
             int endIndex = index;
@@ -629,7 +627,7 @@ public class GeminiAI : MonoBehaviour
         catch (System.Exception e)
         {
             Debug.LogError($"[Groq Parser Error] {e.Message}");
-            return "Kesalahan parsing data Groq.";
+            return "Error JSON: Kesalahan parsing data Groq.";
         }
     }
 
